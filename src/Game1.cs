@@ -405,7 +405,7 @@ namespace matrixx
                             //krash fix hack so it fails silently if it fails
                             try
                             {
-                                fxInstance = menuChange.Play();
+                                fxInstance = menuChange.Play(1f);
                             }
                             catch (Exception)
                             { }
@@ -435,7 +435,7 @@ namespace matrixx
                             //krash fix hack so it fails silently if it fails
                             try
                             {
-                                fxInstance = menuChange.Play();
+                                fxInstance = menuChange.Play(1f);
                             }
                             catch (Exception)
                             { }
