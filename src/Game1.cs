@@ -361,7 +361,7 @@ namespace matrixx
                     keyboardState = Keyboard.GetState();
                     gamePad1State = GamePad.GetState(player1);
 
-                    if (keyboardState.IsKeyDown(Keys.Z) || gamePad1State.Buttons.A == ButtonState.Pressed)
+                    if (menudelay > 50 && (keyboardState.IsKeyDown(Keys.Z) || gamePad1State.Buttons.A == ButtonState.Pressed))
                     {
                         menudelay = 25;
                         gameState = 0;
@@ -522,6 +522,7 @@ namespace matrixx
                     if (menudelay < 1)
                     {
                         menudelay = 1;
+                        keyboardState = Keyboard.GetState();
                         gamePad1State = GamePad.GetState(player1);
                         if (gamePad1State.Buttons.A == ButtonState.Pressed || keyboardState.IsKeyDown(Keys.Z))
                         {
