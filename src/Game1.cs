@@ -1028,7 +1028,7 @@ namespace matrixx
                             }
                             if (pLeftReloadCount == 1)
                             {
-                                pLeftSupplyPos++;
+                                pLeftSupplyPos = (pLeftSupplyPos + 1) % 1000;
                             }
 
                             //Reload right launcher
@@ -1041,7 +1041,7 @@ namespace matrixx
                             // pRightSupplyPos has already moved on at launch.
                             if (pRightReloadCount == 1)
                             {
-                                pRightNext = pRightSupply[pRightSupplyPos + 1];
+                                pRightNext = pRightSupply[(pRightSupplyPos + 1) % 1000];
                             }
                             keyboardState = Keyboard.GetState();
 
@@ -1722,7 +1722,7 @@ namespace matrixx
                 }
 
                 //draw next orbs 
-                drawBlock(new Vector2(250, 570), pLeftSupply[pLeftSupplyPos + 1]);
+                drawBlock(new Vector2(250, 570), pLeftSupply[(pLeftSupplyPos + 1) % 1000]);
                 drawBlock(new Vector2(998, 570), pRightNext);
 
                 //moves until a row is added
@@ -2580,7 +2580,7 @@ namespace matrixx
                             // When the next block differs and fits this cell better, the current
                             // block's bonus is taken back, which leaves that cell for the next
                             // launch.
-                            if (pRightSupply[pRightSupplyPos] != pRightSupply[pRightSupplyPos + 1] && isConnected(x, age, pRightSupply[pRightSupplyPos + 1]) > isConnect) //but not the next orb
+                            if (pRightSupply[pRightSupplyPos] != pRightSupply[(pRightSupplyPos + 1) % 1000] && isConnected(x, age, pRightSupply[(pRightSupplyPos + 1) % 1000]) > isConnect) //but not the next orb
                             {
                                 rowRatings[age] -= (byte)(5 * isConnected(x, age, pRightSupply[pRightSupplyPos]));
                             }

@@ -29,6 +29,13 @@ namespace matrixx
            Vector2 position, Point size, Color color, float angle,
            float speed, Vector2 direction, int collisionOffset, int life)
         {
+            this.position = position;
+            this.size = size;
+            this.color = color;
+            this.angle = angle;
+            this.speed = speed;
+            this.direction = direction;
+            this.collisionOffset = collisionOffset;
             this.life = life;
             // Age counts down from life, so alpha starts at full opacity.
             this.age = life;

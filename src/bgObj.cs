@@ -45,8 +45,8 @@ namespace matrixx
             // fade out over it's life
             alphaMulitplier = 255f / this.life;
             // Scale is derived from life alone: a life of 90 gives a scale of 10, and a life of
-            // 100 or more gives zero or a negative scale.
-            scale = 100 - this.life;
+            // 99 or more keeps the normal scale of 1.
+            scale = System.Math.Max(1, 100 - this.life);
         }
 
         // Our overriden Update function

@@ -148,6 +148,14 @@ namespace matrixx.Tests
             Assert.True(g.Get<long>("pLeftScore") > 0);
             Assert.True(Field("pRightSupplyPos") > 0);
 
+            // A long level runs through the whole supply: both sides go on from its start.
+            g.Set("pLeftSupplyPos", 998);
+            g.Set("pRightSupplyPos", 998);
+            LaunchLeft();
+            LaunchLeft();
+            Assert.Equal(0, Field("pLeftSupplyPos"));
+            Assert.True(g.Until(() => Field("pRightSupplyPos") == 0, 400));
+
             FillLeftRow();
             Assert.True(g.Until(() => Field("level") == 2, 800));
             Assert.Equal(2, Field("pLeftLives"));

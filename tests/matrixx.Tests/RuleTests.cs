@@ -222,5 +222,17 @@ namespace matrixx.Tests
             Assert.Empty(sparks);
             Assert.Equal(new[] { alert }, alerts);
         }
+
+        [Fact]
+        public void BackgroundObjectsAndPopUpSetupsKeepWhatTheyAreGiven()
+        {
+            bgObj background = new bgObj(null, Vector2.Zero, new Point(5, 5), Color.White, 0, 0, Vector2.Zero, 0, 100, false);
+            Assert.Equal(1, background.scale);
+
+            ScoreAlert44 alert = new ScoreAlert44();
+            alert.ScoreAlert(20, new Vector2(3, 4), new Point(5, 5), Color.Red, 370, 0, Vector2.Zero, 0, 60);
+            Assert.Equal(new Vector2(3, 4), alert.position);
+            Assert.Equal(10, alert.angle);
+        }
     }
 }
