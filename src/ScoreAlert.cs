@@ -34,7 +34,7 @@ namespace matrixx
         public int life;
         public int age;
         public float scale = 1f;
-        protected float alphaMulitplier;
+        protected float alphaMultiplier;
         bool enableRotate;
         string value = "0";
 
@@ -81,7 +81,7 @@ namespace matrixx
 
             // Calculating the alpha multiplier that will make our alert 
             // fade out over it's life
-            alphaMulitplier = 255f / this.life;
+            alphaMultiplier = 255f / this.life;
         }
 
 
@@ -93,7 +93,7 @@ namespace matrixx
             // updates the alpha is byte(40 * 5.1) = 204. Scale grows by 0.2 each update, reaching
             // 11 after 50 updates from 1.
             age--;
-            color.A = (byte)(age * alphaMulitplier);
+            color.A = (byte)(age * alphaMultiplier);
             scale += 0.2f;
         }
         public string getValue()

@@ -8,7 +8,7 @@ namespace matrixx
         public int life;
         public int age;
 
-        protected float alphaMulitplier;
+        protected float alphaMultiplier;
 
         private bool enableRotate;
 
@@ -44,7 +44,7 @@ namespace matrixx
                 this.angle -= 360;
 
             // Scales remaining age to an alpha of 0 to 255, e.g. a life of 51 gives 5 per frame.
-            alphaMulitplier = 255f / this.life;
+            alphaMultiplier = 255f / this.life;
         }
 
         public void Update(GameTime gametime,
@@ -53,7 +53,7 @@ namespace matrixx
             age--;
 
             // Alpha falls linearly with remaining age and reaches 0 when age hits 0.
-            color.A = ((byte)(age * alphaMulitplier));
+            color.A = ((byte)(age * alphaMultiplier));
 
             // The popup grows by a fixed step each update, independent of elapsed time.
             scale += 0.2f;

@@ -16,7 +16,7 @@ namespace matrixx
     {
         public int life;
         public int age;
-        protected float alphaMulitplier;
+        protected float alphaMultiplier;
         bool enableRotate;
 
 
@@ -43,7 +43,7 @@ namespace matrixx
 
             // Calculating the alpha multiplier that will make our spark 
             // fade out over it's life
-            alphaMulitplier = 255f / this.life;
+            alphaMultiplier = 255f / this.life;
         }
 
         // Our overriden Update function
@@ -54,7 +54,7 @@ namespace matrixx
             // full opacity: with a life of 500, alpha is byte(499 * 0.51) = 254.
             age--;
 
-            color.A = (byte)(age * alphaMulitplier);
+            color.A = (byte)(age * alphaMultiplier);
 
             //makes the sprite in motion
             base.Update(gametime, clientBounds);

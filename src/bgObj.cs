@@ -16,7 +16,7 @@ namespace matrixx
     {
         public int life;
         public int age;
-        protected float alphaMulitplier;
+        protected float alphaMultiplier;
         bool enableRotate;
         public int scale = (int) 1;
 
@@ -43,7 +43,7 @@ namespace matrixx
 
             // Calculating the alpha multiplier that will make our object 
             // fade out over it's life
-            alphaMulitplier = 255f / this.life;
+            alphaMultiplier = 255f / this.life;
             // Scale is derived from life alone: a life of 90 gives a scale of 10, and a life of
             // 99 or more keeps the normal scale of 1.
             scale = System.Math.Max(1, 100 - this.life);
@@ -58,7 +58,7 @@ namespace matrixx
             // that line.
             age--;
 
-            color.A = (byte)(age * alphaMulitplier);
+            color.A = (byte)(age * alphaMultiplier);
 
             //makes the sprite in motion
             base.Update(gametime, clientBounds);
