@@ -70,12 +70,12 @@ namespace matrixx
             {
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
                 spriteBatch.Draw(textureImage, position, null, color,
-                        MathHelper.ToRadians(angle), origin, a, SpriteEffects.None, 0.0f);
+                        MathHelper.ToRadians(angle), origin, scale, SpriteEffects.None, 0.0f);
                 spriteBatch.End();
             } else { 
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
                 spriteBatch.Draw(textureImage, position, null, color,
-                       0.0f, origin, a, SpriteEffects.None, 0.0f);
+                       0.0f, origin, scale, SpriteEffects.None, 0.0f);
                 spriteBatch.End();
             }
         }

@@ -23,7 +23,7 @@ namespace matrixx
         protected Color color;
         protected int collisionOffset;
         protected Vector2 direction;
-        protected float a = 1.0f;
+        protected float scale = 1.0f;
 
         // Constructor
         public Sprite(
@@ -100,10 +100,10 @@ namespace matrixx
             public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             // Each sprite opens and closes its own batch, so draws are not combined across
-            // sprites; the field a is passed as a uniform scale.
+            // sprites; one scale applies to both axes.
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
             spriteBatch.Draw(textureImage, position, null, color,
-               MathHelper.ToRadians(angle), origin, a, SpriteEffects.None, 0.0f);
+               MathHelper.ToRadians(angle), origin, scale, SpriteEffects.None, 0.0f);
             spriteBatch.End();
         }
 

@@ -18,7 +18,7 @@ namespace matrixx
         public int age;
         protected float alphaMultiplier;
         bool enableRotate;
-        public int scale = (int) 1;
+        public new int scale = 1;
 
         public bgObj(
             Texture2D textureImage,
