@@ -276,10 +276,10 @@ namespace matrixx
             corner2 = this.Content.Load<Texture2D>("corner2");
             fadeBG = this.Content.Load<Texture2D>("bgfade");
             sprk = this.Content.Load<Texture2D>("spark");
-            bg4 = this.Content.Load<Texture2D>("bg2");
-            bg5 = this.Content.Load<Texture2D>("bg3");
-            bg2 = this.Content.Load<Texture2D>("bg4");
-            bg3 = this.Content.Load<Texture2D>("bg5");
+            bg2 = this.Content.Load<Texture2D>("bg2");
+            bg3 = this.Content.Load<Texture2D>("bg3");
+            bg4 = this.Content.Load<Texture2D>("bg4");
+            bg5 = this.Content.Load<Texture2D>("bg5");
             p1p2 = this.Content.Load<Texture2D>("p1p2");
             introBG = this.Content.Load<Texture2D>("introscr");
             p1 = this.Content.Load<Texture2D>("p1");
@@ -1474,23 +1474,21 @@ namespace matrixx
             if (gameState == 1 || gameState == 2 || gameState == 3)//DRAW GAME screen
             {
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                // The texture fields were loaded crossed over, so background 0 shows "bg5", 1
-                // "bg4", 2 "bg2" and 3 "bg3".
                 if (background == 2)
-                {
-                    spriteBatch.Draw(bg4, new Vector2(0, 0), Color.White);
-                }
-                if (background == 3)
-                {
-                    spriteBatch.Draw(bg5, new Vector2(0, 0), Color.White);
-                }
-                if (background == 1)
                 {
                     spriteBatch.Draw(bg2, new Vector2(0, 0), Color.White);
                 }
-                if (background == 0)
+                if (background == 3)
                 {
                     spriteBatch.Draw(bg3, new Vector2(0, 0), Color.White);
+                }
+                if (background == 1)
+                {
+                    spriteBatch.Draw(bg4, new Vector2(0, 0), Color.White);
+                }
+                if (background == 0)
+                {
+                    spriteBatch.Draw(bg5, new Vector2(0, 0), Color.White);
                 }
                 if (!survival)
                 {
