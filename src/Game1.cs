@@ -778,7 +778,7 @@ namespace matrixx
                                     //krash fix hack so it fails silently if it fails
                                     try
                                     {
-                                        pitch = 0.5f - ((float)(rand.Next(0, 10) / 10f));
+                                        pitch = 0.5f - (rand.Next(0, 10) / 10f);
                                         fxInstance = land.Play(0.5f, pitch, 0f, false);
                                     }
                                     catch (Exception)
@@ -819,7 +819,7 @@ namespace matrixx
                                     //krash fix hack so it fails silently if it fails
                                     try
                                     {
-                                        pitch = 0.5f - ((float)(rand.Next(0, 10) / 10f));
+                                        pitch = 0.5f - (rand.Next(0, 10) / 10f);
                                         fxInstance = land.Play(0.5f, pitch, 0f, false);
                                     }
                                     catch (Exception)
@@ -1116,7 +1116,7 @@ namespace matrixx
                                         //krash fix hack so it fails silently if it fails
                                         try
                                         {
-                                            pitch = 0.5f - ((float)(rand.Next(0, 10) / 10f));
+                                            pitch = 0.5f - (rand.Next(0, 10) / 10f);
                                             fxInstance = launch.Play(0.3f, pitch, 0f, false);
                                         }
                                         catch (Exception)
@@ -1211,7 +1211,7 @@ namespace matrixx
                                             //krash fix hack so it fails silently if it fails
                                             try
                                             {
-                                                pitch = 0.5f - ((float)(rand.Next(0, 10) / 10f));
+                                                pitch = 0.5f - (rand.Next(0, 10) / 10f);
                                                 fxInstance = launch.Play(0.3f, pitch, 0f, false);
                                             }
                                             catch (Exception)
@@ -1282,7 +1282,7 @@ namespace matrixx
                                         //krash fix hack so it fails silently if it fails
                                         try
                                         {
-                                            pitch = 0.5f - ((float)(rand.Next(0, 10) / 10f));
+                                            pitch = 0.5f - (rand.Next(0, 10) / 10f);
                                             fxInstance = launch.Play(0.3f, pitch, 0f, false);
                                         }
                                         catch (Exception)
@@ -1906,7 +1906,7 @@ namespace matrixx
             if (blocktype != 0)
             {
                 Color colour = getColor(blocktype);
-                colour.A = (byte)64; //makes it mostly transparent
+                colour.A = 64; //makes it mostly transparent
                 spriteBatch.Draw(dot, pos, null, colour);
             }
         }
@@ -2352,7 +2352,7 @@ namespace matrixx
                 //krash fix hack so it fails silently if it fails
                 try
                 {
-                    pitch = 1 - ((float)(rand.Next(0, 20) / 10f));
+                    pitch = 1 - (rand.Next(0, 20) / 10f);
                     fxInstance = explode.Play(1f, pitch, 0f, false);
                 }
                 catch (Exception)
@@ -2526,7 +2526,7 @@ namespace matrixx
                 //krash fix hack so it fails silently if it fails
                 try
                 {
-                    pitch = 1 - ((float)(rand.Next(0, 20) / 10f));
+                    pitch = 1 - (rand.Next(0, 20) / 10f);
                     fxInstance = explode.Play(1f, pitch, 0f, false);
                 }
                 catch (Exception)

@@ -74,23 +74,23 @@ namespace matrixx
             // 0 or at 360 and above match none of these ranges, so the sprite does not move.
             if (angle < 90.0f)
             {
-                position.X += (float)((float)angle / 90.0 * speed);
-                position.Y -= (float)((1.0 - (float)angle / 90.0) * speed);
+                position.X += (float)(angle / 90.0 * speed);
+                position.Y -= (float)((1.0 - angle / 90.0) * speed);
             }
             if (angle >= 90.0f && angle < 180.0f)
             {
-                position.X += (float)((1.0 - ((float)angle - 90.0) / 90.0) * speed);
-                position.Y += (float)(((float)angle - 90.0) / 90.0 * speed);
+                position.X += (float)((1.0 - (angle - 90.0) / 90.0) * speed);
+                position.Y += (float)((angle - 90.0) / 90.0 * speed);
             }
             if (angle >= 180.0f && angle < 270.0f)
             {
-                position.X -= (float)(((float)angle - 180.0) / 90.0 * speed);
-                position.Y += (float)((1.0 - ((float)angle - 180.0) / 90.0) * speed);
+                position.X -= (float)((angle - 180.0) / 90.0 * speed);
+                position.Y += (float)((1.0 - (angle - 180.0) / 90.0) * speed);
             }
             if (angle >= 270.0f && angle < 360.0f)
             {
-                position.X -= (float)((1.0 - ((float)angle - 270.0) / 90.0) * speed);
-                position.Y -= (float)(((float)angle - 270.0) / 90.0 * speed);
+                position.X -= (float)((1.0 - (angle - 270.0) / 90.0) * speed);
+                position.Y -= (float)((angle - 270.0) / 90.0 * speed);
             }
         }
 
