@@ -657,14 +657,6 @@ namespace matrixx
                         }
                     }
 
-                    for (int i = sparkList.Count - 1; i >= 0; i--)
-                    {
-                        if (sparkList[i].age < 1)
-                        {
-                            sparkList.Remove(sparkList[i]);
-                        }
-                    }
-
                     // Pre-level sequence. nextLevel sets preGameCount to 100, so the fade 255 - (n
                     // - 100) * 6 goes from 255 at 100 to 21 at 139, then 0. "Ready" shows at 200,
                     // "GO!" at 300, and play logic starts at 302.
@@ -2072,8 +2064,6 @@ namespace matrixx
                 pLeftReload = false;
                 pRightReload = false;
                 animCount = 0;
-                pRightReload = false;
-                pLeftReload = false;
 
                 // The board size and colours change only on a new level. A replay keeps the
                 // current layout.

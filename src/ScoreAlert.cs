@@ -52,7 +52,6 @@ namespace matrixx
         {
             this.value = value;
             this.position = position;
-            this.position = position;
             this.size = size;
             this.angle = angle;
             this.speed = speed;
