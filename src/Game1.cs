@@ -1799,10 +1799,10 @@ namespace matrixx
 
             {	// fadeLevel always 1-255 so always draw something on screen
 
-                Color cc = Color.White;
-                cc.A = (byte)fadeLevel;
+                Color fadeColor = Color.White;
+                fadeColor.A = (byte)fadeLevel;
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
-                spriteBatch.Draw(fadeBG, new Vector2(0, 0), cc);
+                spriteBatch.Draw(fadeBG, new Vector2(0, 0), fadeColor);
                 spriteBatch.End();
             }
         }
@@ -2543,34 +2543,33 @@ namespace matrixx
             int x;
             int y;
 
-            //age is the row being rated
-            for (int age = 0; age < matrHeight; age++)
+            for (int row = 0; row < matrHeight; row++)
             {
-                rowRatings[age] = 0;
+                rowRatings[row] = 0;
                 for (x = matrWidth / 2; x < matrWidth - 1; x++)
                 {
-                    if (matr[x, age] == 0)
+                    if (matr[x, row] == 0)
                     {
-                        rowRatings[age]++;
+                        rowRatings[row]++;
 
-                        if (matr[x - 1, age] != 0 && animatr[x - 1, age] == 0) //next is not reloading
+                        if (matr[x - 1, row] != 0 && animatr[x - 1, row] == 0) //next is not reloading
                         {
 
 
                             byte isConnect = 0;
-                            if (isConnected(x, age, pRightSupply[pRightSupplyPos]) > 0)
+                            if (isConnected(x, row, pRightSupply[pRightSupplyPos]) > 0)
                             {
-                                isConnect = isConnected(x, age, pRightSupply[pRightSupplyPos]);
+                                isConnect = isConnected(x, row, pRightSupply[pRightSupplyPos]);
                                 // The bonus is cast to byte before it is added, so a large link
                                 // count wraps modulo 256.
-                                rowRatings[age] += (byte)(5 * isConnected(x, age, pRightSupply[pRightSupplyPos]));
+                                rowRatings[row] += (byte)(5 * isConnected(x, row, pRightSupply[pRightSupplyPos]));
                             }
                             // When the next block differs and fits this cell better, the current
                             // block's bonus is taken back, which leaves that cell for the next
                             // launch.
-                            if (pRightSupply[pRightSupplyPos] != pRightSupply[(pRightSupplyPos + 1) % 1000] && isConnected(x, age, pRightSupply[(pRightSupplyPos + 1) % 1000]) > isConnect) //but not the next orb
+                            if (pRightSupply[pRightSupplyPos] != pRightSupply[(pRightSupplyPos + 1) % 1000] && isConnected(x, row, pRightSupply[(pRightSupplyPos + 1) % 1000]) > isConnect) //but not the next orb
                             {
-                                rowRatings[age] -= (byte)(5 * isConnected(x, age, pRightSupply[pRightSupplyPos]));
+                                rowRatings[row] -= (byte)(5 * isConnected(x, row, pRightSupply[pRightSupplyPos]));
                             }
                             //net effect
                             //if 1 is the same as 2 offset on the big connector
@@ -2601,27 +2600,27 @@ namespace matrixx
             if (mx > 1 && matr[mx - 1, my] == col) //Check to the left 
             {
                 connections++;//is the same so part of this group
-                connections = (byte)(connections + (isConnected2(mx - 1, my, col)));
+                connections = (byte)(connections + (countDirectConnections(mx - 1, my, col)));
             }
             if (mx < matrWidth - 1 && matr[mx + 1, my] == col) //Check to the right
             {
                 connections++;
-                connections = (byte)(connections + isConnected2(mx + 1, my, col));
+                connections = (byte)(connections + countDirectConnections(mx + 1, my, col));
             }
             if (my > 0 && matr[mx, my - 1] == col) //Check up
             {
                 connections++;
-                connections = (byte)(connections + isConnected2(mx, my - 1, col));
+                connections = (byte)(connections + countDirectConnections(mx, my - 1, col));
             }
             if (my < matrHeight - 1 && matr[mx, my + 1] == col) //check down
             {
                 connections++;
-                connections = (byte)(connections + isConnected2(mx, my + 1, col));
+                connections = (byte)(connections + countDirectConnections(mx, my + 1, col));
             }
             return connections;
         }
 
-        private byte isConnected2(int mx, int my, int col) //ONLY CHECKS RIGHT SIDE!!
+        private byte countDirectConnections(int mx, int my, int col) //ONLY CHECKS RIGHT SIDE!!
         {
             byte connections = 0;
 
@@ -2650,7 +2649,7 @@ namespace matrixx
         /// Picks the row where a cell matching the current block sits closest to the centre, or
         /// beside such a cell.
         /// </summary>
-        private void cpuTurn2()
+        private void cpuTurnNearestMatch()
         {
             int x;
             int y;

@@ -70,7 +70,7 @@ namespace matrixx
         public override void Update(GameTime gameTime)
         {
             // Update our sparks
-            foreach (Spark sAlert in sparkList) sAlert.Update(
+            foreach (Spark spark in sparkList) spark.Update(
                  gameTime,
                  Game.Window.ClientBounds);
 
@@ -97,7 +97,7 @@ namespace matrixx
             foreach (Sprite sprite in spriteList) sprite.Draw(gameTime, spriteBatch);
 
             // Draw our sparks
-            foreach (Spark sAlert in sparkList) sAlert.Draw(
+            foreach (Spark spark in sparkList) spark.Draw(
                          gameTime,
                          spriteBatch);
              
