@@ -795,7 +795,7 @@ namespace matrixx
                                     for (int z = 0; z < 8; z++)
                                     {
                                         sparkList.Add(new Spark(sprk, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32)) + 32, z + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
-                                        Color.White, rand.Next(0, 180), 5, new Vector2(0, 0), 0, 60, true));
+                                        Color.White, rand.Next(0, 180), 5, Vector2.Zero, 0, 60, true));
                                     }
                                 }
                             }
@@ -831,7 +831,7 @@ namespace matrixx
                                     for (int z = 0; z < 8; z++)
                                     {
                                         sparkList.Add(new Spark(sprk, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32)), z + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
-                                        Color.White, rand.Next(180, 360), 5, new Vector2(0, 0), 0, 60, true));
+                                        Color.White, rand.Next(180, 360), 5, Vector2.Zero, 0, 60, true));
                                     }
                                 }
                             }
@@ -1345,11 +1345,11 @@ namespace matrixx
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 if (fadeLevel < 255 && fadeLevel > 1)
                 {
-                    spriteBatch.Draw(introBG, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(introBG, Vector2.Zero, Color.White);
                 }
                 if (fadeLevel == 1)
                 {
-                    spriteBatch.Draw(pressstart, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(pressstart, Vector2.Zero, Color.White);
                 }
                 spriteBatch.End();
             }
@@ -1357,7 +1357,7 @@ namespace matrixx
             if (gameState == 11) //highscores
             {
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                spriteBatch.Draw(menuBG, new Vector2(0, 0), Color.Red);
+                spriteBatch.Draw(menuBG, Vector2.Zero, Color.Red);
                 c = 0;
                 // Only the top 10 of the table are shown.
                 for (int i = 0; i < 10; i++)
@@ -1371,8 +1371,8 @@ namespace matrixx
             {
                 //title screen
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                spriteBatch.Draw(menuBG, new Vector2(0, 0), Color.Purple);
-                spriteBatch.Draw(title, new Vector2(0, 0), Color.White);
+                spriteBatch.Draw(menuBG, Vector2.Zero, Color.Purple);
+                spriteBatch.Draw(title, Vector2.Zero, Color.White);
                 if (menuPos == 0)
                 {
                     spriteBatch.DrawString(scoreFont, "1P VS CPU", new Vector2(450, 250), Color.White);
@@ -1468,27 +1468,27 @@ namespace matrixx
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 if (background == 2)
                 {
-                    spriteBatch.Draw(bg2, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(bg2, Vector2.Zero, Color.White);
                 }
                 if (background == 3)
                 {
-                    spriteBatch.Draw(bg3, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(bg3, Vector2.Zero, Color.White);
                 }
                 if (background == 1)
                 {
-                    spriteBatch.Draw(bg4, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(bg4, Vector2.Zero, Color.White);
                 }
                 if (background == 0)
                 {
-                    spriteBatch.Draw(bg5, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(bg5, Vector2.Zero, Color.White);
                 }
                 if (!survival)
                 {
-                    spriteBatch.Draw(p1p2, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(p1p2, Vector2.Zero, Color.White);
                 }
                 else
                 {
-                    spriteBatch.Draw(p1, new Vector2(0, 0), Color.White);
+                    spriteBatch.Draw(p1, Vector2.Zero, Color.White);
                 }
                 //current level
                 if (!survival)
@@ -1601,13 +1601,13 @@ namespace matrixx
 
                 //board corners
                 spriteBatch.Draw(corner, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (1 * 32)), ((displayHeight - (matrHeight * 32)) / 2) + ((matrHeight * 32) - 32)),
-                    null, Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.None, 0);
+                    null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
                 spriteBatch.Draw(corner, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + ((matrWidth - 2) * 32)), ((displayHeight - (matrHeight * 32)) / 2) + ((matrHeight * 32) - 32)),
-                    null, Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.FlipHorizontally, 0);
+                    null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.FlipHorizontally, 0);
                 spriteBatch.Draw(corner, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (1 * 32)), ((displayHeight - (matrHeight * 32)) / 2)), null,
-                   Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.FlipVertically, 0);
+                   Color.White, 0, Vector2.Zero, 1, SpriteEffects.FlipVertically, 0);
                 spriteBatch.Draw(corner2, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + ((matrWidth - 2) * 32)), ((displayHeight - (matrHeight * 32)) / 2)),
-                    null, Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.None, 0);
+                    null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
                 for (y = 0; y < matrHeight; y++)
                 {
                     for (x = 0; x < matrWidth; x++)
@@ -1640,7 +1640,7 @@ namespace matrixx
                             {
 
                                 sparkList.Add(new Spark(sprk, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32) + 32) + 32, rand.Next(0, 32) + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
-                                getColor(matr[x, y]), rand.Next(45, 135), 1, new Vector2(0, 0), 0, 60, true));
+                                getColor(matr[x, y]), rand.Next(45, 135), 1, Vector2.Zero, 0, 60, true));
                             }
                         }
 
@@ -1667,7 +1667,7 @@ namespace matrixx
                             if (animatr[x, y] != 0 && gameState == 1 && Guide.IsVisible == false)
                             {
                                 sparkList.Add(new Spark(this.Content.Load<Texture2D>("spark"), new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32) - 32), rand.Next(0, 32) + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
-                                getColor(matr[x, y]), rand.Next(225, 315), 1, new Vector2(0, 0), 0, 60, true));
+                                getColor(matr[x, y]), rand.Next(225, 315), 1, Vector2.Zero, 0, 60, true));
                             }
                         }
                     }
@@ -1724,11 +1724,11 @@ namespace matrixx
 
                 for (c = 0; c < pLeftAddRowCount; c++)
                 {
-                    drawMiniBlock(new Vector2(640 + (16 * c), 530), new Color(255, 0, 0));
+                    drawMiniBlock(new Vector2(640 + (16 * c), 530), Color.Red);
                 }
                 for (c = 0; c < pRightAddRowCount; c++)
                 {
-                    drawMiniBlock(new Vector2(624 - (16 * c), 530), new Color(0, 0, 255));
+                    drawMiniBlock(new Vector2(624 - (16 * c), 530), Color.Blue);
                 }
 
                 spriteBatch.End();
@@ -1743,7 +1743,7 @@ namespace matrixx
                 {
                     lightBox = 128;
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                    spriteBatch.Draw(fadeBG, new Vector2(0, 0), new Color(255, 255, 255, 200));
+                    spriteBatch.Draw(fadeBG, Vector2.Zero, new Color(255, 255, 255, 200));
                     if (quitstate == 0)
                     {
                         spriteBatch.DrawString(scoreFont, "continue", new Vector2(450, 300), Color.White);
@@ -1760,7 +1760,7 @@ namespace matrixx
                 if (gameState == 3)//game over screen
                 {
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                    spriteBatch.Draw(fadeBG, new Vector2(0, 0), new Color(255, 255, 255, 200));
+                    spriteBatch.Draw(fadeBG, Vector2.Zero, new Color(255, 255, 255, 200));
                     spriteBatch.DrawString(scoreFont, "Game Over", new Vector2(400, 280), Color.White);
                     if (!survival)
                     {
@@ -1784,7 +1784,7 @@ namespace matrixx
             if (gameState == 6 || gameState == 7 || gameState == 8)
             {
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                spriteBatch.Draw(startscreen, new Vector2(0, 0), Color.White);
+                spriteBatch.Draw(startscreen, Vector2.Zero, Color.White);
                 spriteBatch.End();
             }
 
@@ -1792,7 +1792,7 @@ namespace matrixx
             {
                 spriteBatch.Begin();
 
-                spriteBatch.Draw(unlock, new Vector2(0, 0), Color.White);
+                spriteBatch.Draw(unlock, Vector2.Zero, Color.White);
 
                 spriteBatch.End();
             }
@@ -1802,7 +1802,7 @@ namespace matrixx
                 Color fadeColor = Color.White;
                 fadeColor.A = (byte)fadeLevel;
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
-                spriteBatch.Draw(fadeBG, new Vector2(0, 0), fadeColor);
+                spriteBatch.Draw(fadeBG, Vector2.Zero, fadeColor);
                 spriteBatch.End();
             }
         }
@@ -1819,7 +1819,7 @@ namespace matrixx
                 colour = Color.Black;
                 if (blocktype == 1)
                 {
-                    colour = new Color(255, 0, 0);
+                    colour = Color.Red;
                 }
                 if (blocktype == 2)
                 {
@@ -1839,7 +1839,7 @@ namespace matrixx
                 }
                 if (blocktype == 6)
                 {
-                    colour = new Color(255, 0, 255);
+                    colour = Color.Magenta;
                 }
                 if (blocktype == 7)
                 {
@@ -2319,7 +2319,7 @@ namespace matrixx
                         for (row = 0; row < 8; row++)
                         {
                             sparkList.Add(new Spark(this.Content.Load<Texture2D>("square32"), new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32), row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
-                            getColor(clrmatr[col, y]), rand.Next(0, 360), 6, new Vector2(0, 0), 0, 100, false));
+                            getColor(clrmatr[col, y]), rand.Next(0, 360), 6, Vector2.Zero, 0, 100, false));
                         }
 
                         killOrb(col, y);
@@ -2495,7 +2495,7 @@ namespace matrixx
                         for (row = 0; row < 8; row++)
                         {
                             sparkList.Add(new Spark(this.Content.Load<Texture2D>("square32"), new Vector2(((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32, row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
-                            getColor(clrmatr[col, y]), rand.Next(0, 360), 6, new Vector2(0, 0), 0, 100, false));
+                            getColor(clrmatr[col, y]), rand.Next(0, 360), 6, Vector2.Zero, 0, 100, false));
                         }
 
                         killOrb(col, y);

@@ -61,7 +61,7 @@ namespace matrixx
                   color,
                   rand.Next(0, 360),
                   1,
-                  new Vector2(0, 0),
+                  Vector2.Zero,
                   0,
                500, // The sprite is alive while age > 0
                false));
