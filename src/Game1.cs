@@ -1666,7 +1666,7 @@ namespace matrixx
                             }
                             if (animatr[x, y] != 0 && gameState == 1 && Guide.IsVisible == false)
                             {
-                                sparkList.Add(new Spark(this.Content.Load<Texture2D>("spark"), new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32) - 32), rand.Next(0, 32) + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
+                                sparkList.Add(new Spark(sprk, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (x * 32) - 32), rand.Next(0, 32) + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(5, 5),
                                 getColor(matr[x, y]), rand.Next(225, 315), 1, Vector2.Zero, 0, 60, true));
                             }
                         }
@@ -2318,7 +2318,7 @@ namespace matrixx
 
                         for (row = 0; row < 8; row++)
                         {
-                            sparkList.Add(new Spark(this.Content.Load<Texture2D>("square32"), new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32), row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
+                            sparkList.Add(new Spark(dot, new Vector2((((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32), row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
                             getColor(clrmatr[col, y]), rand.Next(0, 360), 6, Vector2.Zero, 0, 100, false));
                         }
 
@@ -2494,7 +2494,7 @@ namespace matrixx
 
                         for (row = 0; row < 8; row++)
                         {
-                            sparkList.Add(new Spark(this.Content.Load<Texture2D>("square32"), new Vector2(((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32, row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
+                            sparkList.Add(new Spark(dot, new Vector2(((displayWidth - (matrWidth * 32)) / 2) + (col * 32) + 32, row + ((displayHeight - (matrHeight * 32)) / 2) + (y * 32)), new Point(32, 32),
                             getColor(clrmatr[col, y]), rand.Next(0, 360), 6, Vector2.Zero, 0, 100, false));
                         }
 
